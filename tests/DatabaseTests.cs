@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using DemoLibrary;
+
+// The jobs share one database file in the temp folder.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DemoLibrary.Tests
+{
+    public class DatabaseTests
+    {
+        public DatabaseTests()
+        {
+            File.Delete($"{Path.GetTempPath()}\\DemoDB.db");
+            database.createDbFile();
+        }
+
+        static User Reader(string atok) =>
+            new User { id = 1, pk_id = "u-1", firstName = "Sara", lastName = "Karimi", atok = atok, ciph = "c" };
+
+        static Product Book(int id, string title, string author) =>
+            new Product { id = id, pk_id = $"b-{id}", title = title, author = author, lastPage = "1", fileSize = "0" };
+
+        [Fact]
+        public void SignInReadsTheReaderBack()
+        {
+            Assert.True(database.addPerson(Reader("tok")));
+
+            Assert.Equal("tok", database.loadToken());
+            Assert.Equal("u-1", database.getUserId(1));
+            Assert.Equal("Sara Karimi", database.getUserName());
+            Assert.Equal("Sara", Assert.Single(database.LoadPerson(1)).firstName);
+        }
+
+        [Fact]
+        public void SignOutLeavesNoReaderAndNoBooks()
+        {
+            database.addPerson(Reader("tok"));
+            database.addProduct(Book(1, "One", "A"));
+
+            Assert.True(database.logout());
+
+            Assert.Equal("", database.loadToken());
+            Assert.Equal("", database.getUserName());
+            Assert.Empty(database.LoadProducts());
+        }
+
+        [Fact]
+        public void BooksAreListedAndFoundByTitle()
+        {
+            database.addProduct(Book(1, "One", "A"));
+            database.addProduct(Book(2, "Two", "B"));
+
+            Assert.Equal(new[] { "One", "Two" }, database.LoadProducts().Select(p => p.title));
+            Assert.Equal("B", Assert.Single(database.LoadProducts("Two")).author);
+        }
+
+        [Fact]
+        public void LastPageIsKeptPerTitle()
+        {
+            database.addProduct(Book(1, "One", "A"));
+
+            Assert.True(database.saveLastPage(42, "One"));
+
+            Assert.Equal(42, database.getLastPage("One"));
+            Assert.Equal(0, database.getLastPage("Missing"));
+        }
+
+        [Fact]
+        public void FileSizeIsUpdated()
+        {
+            database.addProduct(Book(1, "One", "A"));
+
+            Assert.True(database.updateFileSize("One", 2048));
+
+            Assert.Equal("2048", database.getfileSize("One"));
+        }
+
+        [Fact]
+        public void BytesAreWrittenAndReadBack()
+        {
+            string file = Path.GetTempFileName();
+            byte[] bytes = { 1, 2, 3, 4 };
+
+            database.WriteAllBytes(file, bytes);
+
+            Assert.Equal(bytes, database.ReadAllBytes(file));
+            Assert.Null(database.ReadAllBytes(file + ".missing"));
+            File.Delete(file);
+        }
+    }
+}
