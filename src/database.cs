@@ -13,10 +13,6 @@ namespace DemoLibrary
     public class database
     {
 
-        /// <summary>
-        /// dbPath and dbFilePath differ only in the case of "DemoDB"/"DemoDb"; on a
-        /// case-insensitive file system both name the same file in the temp folder.
-        /// </summary>
         static string dbPath = $"{Path.GetTempPath()}\\DemoDB.db";
         static byte[] catchbyte;
         static SQLiteConnection  dbConnection;
@@ -28,7 +24,7 @@ namespace DemoLibrary
         {
             try
             {
-                dbFilePath = $"{Path.GetTempPath()}\\DemoDb.db";
+                dbFilePath = $"{Path.GetTempPath()}\\DemoDB.db";
 
                 // Tables are created only when the file is absent, so an existing file with
                 // missing tables is left as it is.
@@ -39,8 +35,6 @@ namespace DemoLibrary
                     File.SetAttributes(dbFilePath, FileAttributes.Hidden);
 
 
-                    // This connection is built from dbPath while the file was created at
-                    // dbFilePath, so it relies on both paths resolving to the same file.
                     var connectionString = $"Data Source={dbPath};";
 
                     dbConnection = new SQLiteConnection(connectionString);
@@ -606,6 +600,9 @@ namespace DemoLibrary
 
             sqlCommand = "create table Product(Id int, pk_id text,title text, author text, translator text, price text, fileSize text, createDate text, picture text, lastPage text)";
             executeQuery(sqlCommand);
+
+            sqlCommand = "create table MY_TABLE(code_test_type int)";
+            executeQuery(sqlCommand);
         }
         public static Boolean checkIfExist(string tableName)
         {
@@ -633,8 +630,6 @@ namespace DemoLibrary
         }
         public void fillTable()
         {
-            // MY_TABLE is not created by createTables, so this runs only against a database that
-            // already has it.
             if (checkIfTableContainsData("MY_TABLE") == false)
             {
                 sqlCommand = "insert into MY_TABLE (code_test_type) values (999)";

@@ -78,6 +78,21 @@ namespace DemoLibrary.Tests
         }
 
         [Fact]
+        public void ConnectionSeesTheTablesOfTheFile()
+        {
+            database.addPerson(Reader("tok"));
+            var db = new database();
+            db.createDbConnection();
+
+            Assert.True(database.checkIfExist("Person"));
+            Assert.False(database.checkIfExist("Nothing"));
+            Assert.Equal("Sara", Assert.Single(db.LoadPeople()).firstName);
+            Assert.False(db.checkIfTableContainsData("MY_TABLE"));
+            db.fillTable();
+            Assert.True(db.checkIfTableContainsData("MY_TABLE"));
+        }
+
+        [Fact]
         public void BytesAreWrittenAndReadBack()
         {
             string file = Path.GetTempFileName();
