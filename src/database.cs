@@ -214,9 +214,8 @@ namespace DemoLibrary
                     //Settings 
                     rijAlg.Key = key;
                     rijAlg.IV = vector;
+                    rijAlg.Padding = PaddingMode.Zeros;
                     byte[] result;
-                    // AesCryptoServiceProvider defaults to PKCS7 padding, not the zero padding
-                    // Encrypt uses.
                     using (var decryptor = rijAlg.CreateDecryptor(key, vector))
                     {
                         using (var msEncrypt = new MemoryStream(encrypted))

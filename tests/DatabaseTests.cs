@@ -93,6 +93,19 @@ namespace DemoLibrary.Tests
         }
 
         [Fact]
+        public void DecryptUndoesEncrypt()
+        {
+            byte[] key = Enumerable.Range(0, 32).Select(i => (byte)i).ToArray();
+            byte[] iv = Enumerable.Range(0, 16).Select(i => (byte)(i * 3)).ToArray();
+            byte[] data = Enumerable.Range(1, 20).Select(i => (byte)i).ToArray();
+
+            byte[] result = database.Decrypt(key, iv, database.Encrypt(data, key, iv));
+
+            Assert.Equal(data.Concat(new byte[12]), result);
+            Assert.Null(database.Decrypt(key, iv, new byte[0]));
+        }
+
+        [Fact]
         public void BytesAreWrittenAndReadBack()
         {
             string file = Path.GetTempFileName();
