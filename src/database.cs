@@ -600,6 +600,12 @@ namespace DemoLibrary
             sqlCommand = "create table Product(Id int, pk_id text,title text, author text, translator text, price text, fileSize text, createDate text, picture text, lastPage text)";
             executeQuery(sqlCommand);
 
+            sqlCommand = "create unique index Person_Id on Person(Id)";
+            executeQuery(sqlCommand);
+
+            sqlCommand = "create unique index Product_Id on Product(Id)";
+            executeQuery(sqlCommand);
+
             sqlCommand = "create table MY_TABLE(code_test_type int)";
             executeQuery(sqlCommand);
         }

@@ -34,6 +34,19 @@ namespace DemoLibrary.Tests
         }
 
         [Fact]
+        public void SecondSignInAndSameBookReplaceTheirRows()
+        {
+            database.addPerson(Reader("old"));
+            database.addPerson(Reader("new"));
+            database.addProduct(Book(1, "One", "A"));
+            database.addProduct(Book(1, "One", "B"));
+
+            Assert.Equal("new", database.loadToken());
+            Assert.Single(database.LoadPerson(1));
+            Assert.Equal("B", Assert.Single(database.LoadProducts()).author);
+        }
+
+        [Fact]
         public void SignOutLeavesNoReaderAndNoBooks()
         {
             database.addPerson(Reader("tok"));
