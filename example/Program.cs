@@ -22,3 +22,7 @@ Console.WriteLine($"file size: {database.getfileSize("First Book")}");
 
 Console.WriteLine($"logout: {database.logout()}");
 Console.WriteLine($"token after logout: '{database.loadToken()}'");
+
+SqliteDataAccess.SavePerson(new User { firstName = "Ali", lastName = "Rezaei", mobNo1 = "0912", email = "ali@example.com" });
+SqliteDataAccess.SavePerson(new User { firstName = "Mina", lastName = "Ahmadi", mobNo1 = "0935", email = "mina@example.com" });
+Console.WriteLine($"people: {string.Join(", ", SqliteDataAccess.LoadPeople().Select(p => $"{p.id} {p.FullName}"))}");
