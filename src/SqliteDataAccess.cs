@@ -28,8 +28,7 @@ namespace DemoLibrary
         {
             using (IDbConnection conxn = new SQLiteConnection(LoadConnectionString("Default")))
             {
-                // The id argument is ignored; only the row with id 1 is returned.
-                var output = conxn.Query<User>("select * from Person where id=1", new DynamicParameters());
+                var output = conxn.Query<User>("select * from Person where id=@id", new { id = id });
                 return output.ToList();
             }
         }

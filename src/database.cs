@@ -118,9 +118,7 @@ namespace DemoLibrary
         {
             try
             {
-                // FileMode.Open overwrites from offset 0 without truncating, so writing fewer
-                // bytes than the file holds leaves its old tail in place.
-                using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (var fs = new FileStream(fileName, FileMode.Truncate, FileAccess.ReadWrite, FileShare.ReadWrite))
                 {
                     fs.Write(bytes, 0, bytes.Length);
                 }
@@ -222,8 +220,11 @@ namespace DemoLibrary
                         {
                             using (var csEncrypt = new CryptoStream(msEncrypt, decryptor, CryptoStreamMode.Read))
                             {
-                                csEncrypt.Read(encrypted, 0, encrypted.Length);
-                                result = msEncrypt.ToArray();
+                                using (var msPlain = new MemoryStream())
+                                {
+                                    csEncrypt.CopyTo(msPlain);
+                                    result = msPlain.ToArray();
+                                }
                             }
                         }
                     }
@@ -273,9 +274,8 @@ namespace DemoLibrary
                 {
                     decrypt();
 
-                    // The id argument is ignored; row 1 is always read, and an empty list means no
-                    // one is signed in.
-                    var output = conxn.Query<User>("select * from Person where id=1", new DynamicParameters());
+                    // An empty list means no one is signed in.
+                    var output = conxn.Query<User>("select * from Person where id=@id", new { id = id });
 
                     encrypt();
 
@@ -297,12 +297,12 @@ namespace DemoLibrary
                 {
                     decrypt();
 
-                    var output = conxn.Query<User>("select pk_id from Person where id=1", new DynamicParameters());
+                    var output = conxn.Query<User>("select pk_id from Person where id=@id", new { id = id });
 
                     encrypt();
 
 
-                    // Throws when no row with id 1 exists; the catch then shows the error and
+                    // Throws when no row with this id exists; the catch then shows the error and
                     // returns "".
                     return output.ToList()[0].pk_id;
    
@@ -365,7 +365,6 @@ namespace DemoLibrary
         {
             try
             {
-                // LoadPerson always reads row 1, whatever id is passed.
                 List<User> userInfo = LoadPerson(1);
                 if (userInfo != null && userInfo.Count > 0)
                     if (userInfo[0].atok != null)
@@ -448,9 +447,7 @@ namespace DemoLibrary
                     args.Add("@lastp", lastP, DbType.String);
                     args.Add("@title", title, DbType.String);
 
-                    // The returned task is not awaited, so true can come back before the update
-                    // runs or after it has failed.
-                    conxn.ExecuteAsync(Query, args);
+                    conxn.Execute(Query, args);
 
 
                     encrypt();
@@ -539,8 +536,7 @@ namespace DemoLibrary
                     args.Add("@lastS", lastS, DbType.String);
                     args.Add("@title", title, DbType.String);
 
-                    // Not awaited; a failed update is never reported back to this method.
-                    conxn.ExecuteAsync(Query, args);
+                    conxn.Execute(Query, args);
 
 
                     encrypt();

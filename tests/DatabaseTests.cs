@@ -31,6 +31,10 @@ namespace DemoLibrary.Tests
             Assert.Equal("u-1", database.getUserId(1));
             Assert.Equal("Sara Karimi", database.getUserName());
             Assert.Equal("Sara", Assert.Single(database.LoadPerson(1)).firstName);
+
+            database.addPerson(new User { id = 2, pk_id = "u-2", firstName = "Ali" });
+            Assert.Equal("Ali", Assert.Single(database.LoadPerson(2)).firstName);
+            Assert.Equal("u-2", database.getUserId(2));
         }
 
         [Fact]
@@ -110,11 +114,14 @@ namespace DemoLibrary.Tests
         {
             byte[] key = Enumerable.Range(0, 32).Select(i => (byte)i).ToArray();
             byte[] iv = Enumerable.Range(0, 16).Select(i => (byte)(i * 3)).ToArray();
-            byte[] data = Enumerable.Range(1, 20).Select(i => (byte)i).ToArray();
+            byte[] data = Enumerable.Range(1, 5000).Select(i => (byte)i).ToArray();
+            byte[] encrypted = database.Encrypt(data, key, iv);
+            byte[] kept = (byte[])encrypted.Clone();
 
-            byte[] result = database.Decrypt(key, iv, database.Encrypt(data, key, iv));
+            byte[] result = database.Decrypt(key, iv, encrypted);
 
-            Assert.Equal(data.Concat(new byte[12]), result);
+            Assert.Equal(data.Concat(new byte[8]), result);
+            Assert.Equal(kept, encrypted);
             Assert.Null(database.Decrypt(key, iv, new byte[0]));
         }
 
@@ -124,6 +131,7 @@ namespace DemoLibrary.Tests
             string file = Path.GetTempFileName();
             byte[] bytes = { 1, 2, 3, 4 };
 
+            database.WriteAllBytes(file, new byte[] { 9, 9, 9, 9, 9, 9 });
             database.WriteAllBytes(file, bytes);
 
             Assert.Equal(bytes, database.ReadAllBytes(file));

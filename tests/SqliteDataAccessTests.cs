@@ -16,6 +16,7 @@ namespace DemoLibrary.Tests
             var saved = SqliteDataAccess.LoadPeople().Where(p => p.email == mark).ToList();
             Assert.Equal(new[] { "Ali", "Mina" }, saved.Select(p => p.firstName));
             Assert.True(saved[0].id > 0 && saved[1].id > saved[0].id);
+            Assert.Equal("Mina", Assert.Single(SqliteDataAccess.LoadPerson(saved[1].id)).firstName);
 
             SqliteDataAccess.addProduct(new Product { id = 900, title = mark, author = "A", demoFile = "demo.pdf", isMyPurchase = "0" });
             SqliteDataAccess.addProduct(new Product { id = 900, title = mark, author = "B", demoFile = "demo.pdf", isMyPurchase = "1" });
