@@ -207,22 +207,22 @@ namespace DemoLibrary
 
                 // Create an AesCryptoServiceProvider object 
                 // with the specified key and IV. 
-                using (var rijAlg = new AesCryptoServiceProvider())
+                using (var aes = new AesCryptoServiceProvider())
                 {
                     //Settings 
-                    rijAlg.Key = key;
-                    rijAlg.IV = vector;
-                    rijAlg.Padding = PaddingMode.Zeros;
+                    aes.Key = key;
+                    aes.IV = vector;
+                    aes.Padding = PaddingMode.Zeros;
                     byte[] result;
-                    using (var decryptor = rijAlg.CreateDecryptor(key, vector))
+                    using (var decryptor = aes.CreateDecryptor(key, vector))
                     {
-                        using (var msEncrypt = new MemoryStream(encrypted))
+                        using (var msDecrypt = new MemoryStream(encrypted))
                         {
-                            using (var csEncrypt = new CryptoStream(msEncrypt, decryptor, CryptoStreamMode.Read))
+                            using (var csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                             {
                                 using (var msPlain = new MemoryStream())
                                 {
-                                    csEncrypt.CopyTo(msPlain);
+                                    csDecrypt.CopyTo(msPlain);
                                     result = msPlain.ToArray();
                                 }
                             }
