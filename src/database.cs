@@ -78,8 +78,7 @@ namespace DemoLibrary
         {
             // Every static data method opens its own short-lived connection with this string, so
             // no connection is held open between calls.
-            string output = $"Data Source={dbPath};Cache=Shared;Security=SSPI";
-            return output;
+            return $"Data Source={dbPath};Cache=Shared;Security=SSPI";
         }
 
         public static void encrypt()
@@ -400,8 +399,7 @@ namespace DemoLibrary
             catch (Exception ex)
             {
                 MessageBox.Show(ex.ToString());
-                List<Product> returnProduct = new List<Product>();
-                return returnProduct;
+                return new List<Product>();
             }
         }
 
@@ -496,7 +494,7 @@ namespace DemoLibrary
                 {
                     decrypt();
 
-                    var output = conxn.Query<User>($"select firstName,lastName from Person where id=1");
+                    var output = conxn.Query<User>("select firstName,lastName from Person where id=1");
 
                     encrypt();
 
@@ -611,7 +609,7 @@ namespace DemoLibrary
             command.Parameters.Clear();
             command.Parameters.AddWithValue("@name", tableName);
             object value = command.ExecuteScalar();
-            return value != null && value.ToString() == tableName ? true : false;
+            return value != null && value.ToString() == tableName;
         }
 
         public static void executeQuery(string sqlCommand)
@@ -627,7 +625,7 @@ namespace DemoLibrary
             // identifier.
             command.CommandText = "SELECT count(*) FROM \"" + tableName.Replace("\"", "\"\"") + "\"";
             object value = command.ExecuteScalar();
-            return Convert.ToInt32(value) > 0 ? true : false;
+            return Convert.ToInt32(value) > 0;
         }
         public void fillTable()
         {
