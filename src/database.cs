@@ -153,8 +153,7 @@ namespace DemoLibrary
 
                     using (var encryptor = aes.CreateEncryptor(aes.Key, aes.IV))
                     {
-                        return 
-                            PerformCryptography(data, encryptor);
+                        return PerformCryptography(data, encryptor);
                     }
                 }
             }
@@ -320,14 +319,12 @@ namespace DemoLibrary
                 using (IDbConnection conxn = new SQLiteConnection(LoadConnectionString()))
                 {
                     // Errors are swallowed, so a failed insert leaves no trace.
-                    conxn.Execute
-                        (
-                        "REPLACE into Product (id, pk_id, title, author, price, translator, fileSize, picture, createDate, lastPage) values (@id, @pk_id, @title, @author, @price, @translator, @fileSize, @picture, @createDate, @lastPage)", product
-                    );
+                    conxn.Execute("REPLACE into Product (id, pk_id, title, author, price, translator, fileSize, picture, createDate, lastPage) values (@id, @pk_id, @title, @author, @price, @translator, @fileSize, @picture, @createDate, @lastPage)", product);
                 }
-        }catch
-        {
-        }
+            }
+            catch
+            {
+            }
         }
 
         public static Boolean logout()
